@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace AssemblyResolution
@@ -29,6 +31,41 @@ namespace AssemblyResolution
                 name = name.Substring(0, commaIndex);
             }
             return name;
+        }
+
+        /// <summary>
+        /// Answers a failed lookup by short name: from the assemblies already found, else from those
+        /// loaded in the AppDomain (so another version of a loaded assembly gets the loaded one), else
+        /// from the dll of that name beside the plug-in. Returns null when none is found.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static Assembly ResolveAssembly(object sender, ResolveEventArgs args)
+        {
+            string name = GetShortAssemblyName(args.Name);
+            Assembly assembly = (Assembly) loadedAssemblies[name];
+            if (assembly == null)
+            {
+                foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    if (string.Equals(loaded.GetName().Name, name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        assembly = loaded;
+                    }
+                }
+            }
+            if (assembly == null)
+            {
+                string path = Path.Combine(Path.GetDirectoryName(typeof(AssemblyResolver).Assembly.Location), name + ".dll");
+                if (File.Exists(path))
+                {
+                    assembly = Assembly.LoadFrom(path);
+                }
+            }
+            if (assembly != null)
+            {
+                loadedAssemblies[name] = assembly;
+            }
+            return assembly;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

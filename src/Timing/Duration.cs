@@ -368,4 +368,32 @@ namespace Numeric
 
         public static double operator *(PackedFraction left, PackedFraction right) => left.GetWhole() * right.GetWhole();
     }
+
+    /// <summary>
+    /// The one character that the patterns' id group captures; (Tag) 0 is the empty tag and prints
+    /// as empty.
+    /// </summary>
+    internal struct Tag
+    {
+        internal char value;
+
+        private Tag(char value)
+        {
+            this.value = value;
+        }
+
+        public override string ToString() => value == 0 ? "" : value.ToString();
+
+        public static explicit operator Tag(int value) => new Tag((char) value);
+
+        public static explicit operator Tag(string text) => new Tag(string.IsNullOrEmpty(text) ? (char) 0 : text[0]);
+
+        public static bool operator ==(Tag left, Tag right) => left.value == right.value;
+
+        public static bool operator !=(Tag left, Tag right) => left.value != right.value;
+
+        public override bool Equals(object obj) => obj is Tag && (Tag) obj == this;
+
+        public override int GetHashCode() => value.GetHashCode();
+    }
 }
