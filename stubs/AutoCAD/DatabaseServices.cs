@@ -42,8 +42,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Line : Entity
     {
         public Line(Point3d start, Point3d end) { StartPoint = start; EndPoint = end; }
-        public Point3d StartPoint { get; set; }
-        public Point3d EndPoint { get; set; }
+        public Point3d StartPoint { get; }
+        public Point3d EndPoint { get; }
         public void SetDatabaseDefaults() { }
     }
 

@@ -27,7 +27,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public double Length => Math.Sqrt(X * X + Y * Y);
         /// <summary>The angle from the X axis, counter-clockwise, in [0, 2pi).</summary>
         public double Angle
         {
@@ -37,7 +36,11 @@ namespace Autodesk.AutoCAD.Geometry
                 return angle < 0 ? angle + 2 * Math.PI : angle;
             }
         }
-        public Vector2d GetNormal() => new Vector2d(X / Length, Y / Length);
+        public Vector2d GetNormal()
+        {
+            double length = Math.Sqrt(X * X + Y * Y);
+            return new Vector2d(X / length, Y / length);
+        }
         public double DotProduct(Vector2d other) => X * other.X + Y * other.Y;
         public Vector2d TransformBy(Matrix2d matrix)
         {
