@@ -118,8 +118,8 @@ namespace SegmentDimensioning
             resBuf.Add(new TypedValue(1010, new Point3d(0, 0, 0)));
             resBuf.Add(new TypedValue(1010, new Point3d(0, 0, 0)));
             resBuf.Add(new TypedValue(1010, new Point3d(thickness1, thickness2, thickness3)));
-            resBuf.Add(new TypedValue(1000, 0));
-            resBuf.Add(new TypedValue(1000, 0));
+            resBuf.Add(new TypedValue(1000, "0"));
+            resBuf.Add(new TypedValue(1000, "0"));
             resBuf.Add(new TypedValue(1011, pnt11.Convert2dTo3d()));
             resBuf.Add(new TypedValue(1010, new Point3d(pnt31.X - pnt11.X, pnt31.Y - pnt11.Y, 0)));
             resBuf.Add(new TypedValue(1010, new Point3d(v1.X, v1.Y, flag1)));

@@ -71,11 +71,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal BlockTableRecord(RegAppTable regApps) { this.regApps = regApps; }
 
-        /// <summary>Refuses an entity whose XData names an application that the RegAppTable lacks.</summary>
+        /// <summary>
+        /// Refuses an entity whose XData names an application that the RegAppTable lacks, or holds
+        /// anything but a string in a 1000 or 1001 group.
+        /// </summary>
         public ObjectId AppendEntity(Entity entity)
         {
             foreach (TypedValue value in entity.XData?.AsArray() ?? new TypedValue[0])
             {
+                if ((value.TypeCode == 1000 || value.TypeCode == 1001) && !(value.Value is string))
+                    throw new InvalidOperationException("eInvalidInput: group " + value.TypeCode + " holds no string");
                 if (value.TypeCode == 1001 && !regApps.Has((string) value.Value))
                     throw new InvalidOperationException("eRegappIdNotFound: " + value.Value);
             }
