@@ -16,8 +16,7 @@ namespace AssemblyResolution
             if (!isRegistered)
             {
                 isRegistered = true;
-                AppDomain domain = AppDomain.CurrentDomain;
-                domain.AssemblyResolve += ResolveAssembly;
+                AppDomain.CurrentDomain.AssemblyResolve += ResolveAssembly;
             }
         }
 
