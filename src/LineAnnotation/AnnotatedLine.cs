@@ -16,7 +16,7 @@ namespace LineAnnotation
         Point2d pnt1;
         Point2d pnt2;
 
-        Duration textres;
+        Duration code;
         int totlen;
         string mark = "";
         int thickness1 = 200;
@@ -25,13 +25,13 @@ namespace LineAnnotation
         double rate = 0.5;
 
         internal AnnotatedLine(Point2d pnt1, Point2d pnt2,
-            int _maxlen, Duration _tres, string _mark){
+            int _maxlen, Duration _code, string _mark){
             this.pnt1 = pnt1;
             this.pnt2 = pnt2;
             // A negative length is stored as positive, so the split in CreateExtData always works
             // on a non-negative value.
             this.totlen = Math.Abs(_maxlen);
-            this.textres = _tres;
+            this.code = _code;
             mark = _mark;
 
         }
@@ -81,19 +81,19 @@ namespace LineAnnotation
         ResultBuffer CreateExtData(){
 
             string str = "";
-            if (textres.HasDistinctEnd() && totlen > 1){
+            if (code.HasDistinctEnd() && totlen > 1){
                 // A length above 1 is split so both halves are at least 1, with the larger half
                 // written first: 7 gives "4…/3…".
                 int totlen1 = totlen / 2;
                 int totlen2 = totlen - totlen1;
-                str = totlen2.ToString()+textres[0].ToString()+
+                str = totlen2.ToString()+code[0].ToString()+
                     "/"+
                     totlen1.ToString()+
-                    textres[1].ToString();
+                    code[1].ToString();
                 
             }
             else{
-                str = totlen + textres[0].ToString();
+                str = totlen + code[0].ToString();
             }
             ResultBuffer resBuf = new ResultBuffer();
             // Group 1001 must name an application registered in the drawing's RegAppTable, or
@@ -101,7 +101,7 @@ namespace LineAnnotation
             resBuf.Add(new TypedValue(1001, "MM_MANHOLECOVERPLUS_CENTERLINE"));
             resBuf.Add(new TypedValue(1070, 11));
             resBuf.Add(new TypedValue(1000, str));
-            resBuf.Add(new TypedValue(1000, "MH" + textres.GetScale().ToString()));
+            resBuf.Add(new TypedValue(1000, "MH" + code.GetScale().ToString()));
 
             resBuf.Add(new TypedValue(1000, Label));
             // Entries are positional, so these two zero points keep the extents in the third 1010

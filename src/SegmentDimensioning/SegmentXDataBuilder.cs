@@ -12,7 +12,7 @@ namespace SegmentDimensioning
     /// </summary>
     class SegmentXDataBuilder
     {
-        Duration textres;
+        Duration code;
         int marks;
         string mark = "";
         int thickness1 = 200;
@@ -20,9 +20,9 @@ namespace SegmentDimensioning
         int thickness3 = 200;
         double rate = 0.5;
 
-        internal SegmentXDataBuilder(Duration _textres,   int _marks, string _mark)
+        internal SegmentXDataBuilder(Duration _code,   int _marks, string _mark)
         {
-            this.textres = _textres;
+            this.code = _code;
             marks = _marks;
            
             mark = _mark;
@@ -60,17 +60,17 @@ namespace SegmentDimensioning
             Point2d pnt1, Point2d pnt3, int highway)
         {
             string str = "";
-            if (textres.HasDistinctEnd()){
-                str = marks.ToString() + textres[0].ToString()+
+            if (code.HasDistinctEnd()){
+                str = marks.ToString() + code[0].ToString()+
                     "/"+
-                    textres[1].ToString()+
+                    code[1].ToString()+
                     TnSvTUSp4aGgKx9lm6.StringLookup.oEDBmTsRCN(1822)+
-                    textres.GetScale().ToString();
+                    code.GetScale().ToString();
             }
             else{
-                str = marks.ToString() + textres[0].ToString() +
+                str = marks.ToString() + code[0].ToString() +
                     TnSvTUSp4aGgKx9lm6.StringLookup.oEDBmTsRCN(1828) +
-                    textres.GetScale().ToString();
+                    code.GetScale().ToString();
             }
             Line2d line5 = new Line2d(line2.StartPoint, line2.EndPoint);
             Line2d line6 = new Line2d(line3.StartPoint, line3.EndPoint);
