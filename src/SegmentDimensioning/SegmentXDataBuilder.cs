@@ -57,7 +57,7 @@ namespace SegmentDimensioning
         internal ResultBuffer BuildCrossingXData(
             LineSegment2d line1, LineSegment2d line2, 
             LineSegment2d line3, LineSegment2d line4,
-            Point2d pnt1, Point2d pnt3, int highway)
+            Point2d pnt1, Point2d pnt3, int height)
         {
             string str = "";
             if (code.HasDistinctEnd()){
@@ -78,9 +78,9 @@ namespace SegmentDimensioning
             // the height difference stored last.
             int p = Math.Abs(pnt1.X - pnt3.X) < 1 ? -1 : 1;
             // The absolute dot product is truncated by the int cast, so -12.7 is stored as 12.
-            int flag1 = (int)Math.Abs(
+            int distance1 = (int)Math.Abs(
                 line5.Direction.Extend().DotProduct(line1.StartPoint - line2.StartPoint));
-            int flag2 = (int)Math.Abs(
+            int distance2 = (int)Math.Abs(
                 line6.Direction.Extend().DotProduct(line4.StartPoint - line3.StartPoint));
             Vector2d vec = pnt3 - pnt1;
 
@@ -122,11 +122,11 @@ namespace SegmentDimensioning
             resBuf.Add(new TypedValue(1000, "0"));
             resBuf.Add(new TypedValue(1011, pnt11.Convert2dTo3d()));
             resBuf.Add(new TypedValue(1010, new Point3d(pnt31.X - pnt11.X, pnt31.Y - pnt11.Y, 0)));
-            resBuf.Add(new TypedValue(1010, new Point3d(v1.X, v1.Y, flag1)));
-            resBuf.Add(new TypedValue(1010, new Point3d(v2.X, v2.Y, flag2)));
+            resBuf.Add(new TypedValue(1010, new Point3d(v1.X, v1.Y, distance1)));
+            resBuf.Add(new TypedValue(1010, new Point3d(v2.X, v2.Y, distance2)));
             // pnt11 is the centre of rotation and stays fixed, so pnt1.Y - pnt11.Y is pnt1's
             // offset in the rotated frame.
-            resBuf.Add(new TypedValue(1010, new Point3d(pnt1.Y - pnt11.Y, (pnt3.Y-pnt1.Y)*p, highway)));
+            resBuf.Add(new TypedValue(1010, new Point3d(pnt1.Y - pnt11.Y, (pnt3.Y-pnt1.Y)*p, height)));
 
             return resBuf;
 
