@@ -91,14 +91,14 @@ namespace Timing
             {
                 var match = pattern.Match(text);
                 var label = (Tag) match.Groups["id"].Value;
-                var startValue = (PackedFraction) float.Parse(match.Groups["color"].Value);
+                var startValue = (PackedFraction) float.Parse(match.Groups["start"].Value);
                 // Up to four digits are accepted here, and SetScale then caps the value, so f2500
                 // reads as 1000.
-                var scaleValue = int.Parse(match.Groups["weight"].Value);
+                var scaleValue = int.Parse(match.Groups["scale"].Value);
                 if (consume) text = pattern.Replace(text, "", 1);
                 var result = new Duration(label, startValue, scaleValue);
-                // The optional cut group becomes the end. Without it the end stays zero.
-                if (match.Groups["cut"].Value != "") result.end = (PackedFraction) float.Parse(match.Groups["cut"].Value);
+                // The optional end group becomes the end. Without it the end stays zero.
+                if (match.Groups["end"].Value != "") result.end = float.Parse(match.Groups["end"].Value);
                 return result;
             }
 
@@ -126,7 +126,7 @@ namespace Timing
 
         static Duration()
         {
-            pattern = new Regex("(?<id>.)(?<color>\\d{1,3})(,(?<cut>\\d{1,3}))?f(?<weight>\\d{1,4})");
+            pattern = new Regex("(?<id>.)(?<start>\\d{1,3})(,(?<end>\\d{1,3}))?f(?<scale>\\d{1,4})");
         }
     }
 }
@@ -164,7 +164,7 @@ namespace Pairing
             {
                 var match = pattern.Match(text);
                 var label = (Tag) match.Groups["id"].Value;
-                var weight = (PackedFraction) float.Parse(match.Groups["color"].Value);
+                var weight = (PackedFraction) float.Parse(match.Groups["weight"].Value);
                 if (consume) text = pattern.Replace(text, "", 1);
                 return new Offset(label, weight);
             }
@@ -196,7 +196,7 @@ namespace Pairing
         {
             // Any character followed by one to three digits matches, so this also finds an offset
             // inside a longer code such as x12f3.
-            pattern = new Regex("(?<id>.)(?<color>\\d{1,3})");
+            pattern = new Regex("(?<id>.)(?<weight>\\d{1,3})");
         }
     }
 }
@@ -250,8 +250,8 @@ namespace Schedule
             {
                 var match = pattern.Match(text);
                 var label = (Tag) match.Groups["id"].Value;
-                var amount = (PackedFraction) float.Parse(match.Groups["color"].Value);
-                var countValue = int.Parse(match.Groups["weight"].Value);
+                var amount = (PackedFraction) float.Parse(match.Groups["amount"].Value);
+                var countValue = int.Parse(match.Groups["count"].Value);
                 if (consume) text = pattern.Replace(text, "", 1);
                 return new Span(label, amount, countValue);
             }
@@ -273,7 +273,7 @@ namespace Schedule
 
         static Span()
         {
-            pattern = new Regex("(?<id>.)(?<color>\\d{1,3})f(?<weight>\\d{1,4})");
+            pattern = new Regex("(?<id>.)(?<amount>\\d{1,3})f(?<count>\\d{1,4})");
         }
     }
 }
