@@ -25,12 +25,12 @@ namespace LineAnnotation
         double rate = 0.5;
 
         internal AnnotatedLine(Point2d pnt1, Point2d pnt2,
-            int _maxlen, Duration _code, string _mark){
+            int _totlen, Duration _code, string _mark){
             this.pnt1 = pnt1;
             this.pnt2 = pnt2;
             // A negative length is stored as positive, so the split in CreateExtData always works
             // on a non-negative value.
-            this.totlen = Math.Abs(_maxlen);
+            this.totlen = Math.Abs(_totlen);
             this.code = _code;
             mark = _mark;
 
